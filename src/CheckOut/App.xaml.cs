@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace CheckOut
+{
+    public partial class App : Application
+    {
+    }
+}
