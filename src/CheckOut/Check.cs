@@ -14,6 +14,12 @@ namespace CheckOut
 
 	public static class Check
 	{
+        // gb2312 is served by the code pages provider on .NET
+        static Check()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         public static void OpenUnpFile( string filePath, out iPage page )
         {
             StreamReader reader = new StreamReader(filePath, Encoding.GetEncoding("gb2312"));
@@ -72,7 +78,7 @@ namespace CheckOut
             iPoint vector;
             vector.X = (Int16)(-rect.Left);
             vector.Y = (Int16)(-rect.Top);
-            if (vector.X != 0 && vector.Y != 0)
+            if (vector.X != 0 || vector.Y != 0)
             {
                 for (int i = 0; i < page.strokeNum; i++)
                 {
@@ -147,7 +153,7 @@ namespace CheckOut
             writer.WriteLine(".ORIGINAL_TEXT_START: " + page.originalText);
             writer.WriteLine(".WRITER_NAME: " + page.writer.FullName);
             writer.WriteLine(".WRITER_AGE: " + page.writer.Age);
-            writer.WriteLine(".WRITER_AGE: " + page.writer.Gender);
+            writer.WriteLine(".WRITER_GENDER: " + page.writer.Gender);
 
             //outpage file
             for (int i = 0; i < page.strokeNum; i++)

@@ -160,6 +160,7 @@ namespace CheckOut
         //翻页
         private void ChangeIndex()
         {
+            Check.SaveAsUnp(this.mainPage, this.mainPage.fileName);
             this.grid1.Children.Clear();
             Check.OpenUnpFile(dirs[index], out mainPage);
             this.textBox1.Text = mainPage.originalText;
@@ -168,6 +169,7 @@ namespace CheckOut
 
         private void ViewPage(iPage page, Grid painter)
         {
+            selected = false;
             for (int i = 0; i < page.strokeNum; i++)
             {
                 Stroke stroke;
