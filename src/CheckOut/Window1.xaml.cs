@@ -233,11 +233,23 @@ namespace CheckOut
             {
                 Check.SaveAsUnp(this.mainPage, this.mainPage.fileName);
             }
+            else
+            {
+                MessageBox.Show("Please choose the folder...");
+                return;
+            }
 
             int temp;
             try{
                 temp = int.Parse(textBox2.Text);
-                this.index = temp;
+                if (temp < 0 || temp >= dirs.Length)
+                {
+                    MessageBox.Show("No such file...");
+                }
+                else
+                {
+                    this.index = temp;
+                }
             }
             catch (Exception)
             {
@@ -252,6 +264,10 @@ namespace CheckOut
 
         private void button2_Click(object sender, RoutedEventArgs e)
         {
+            if (mainPage == null)
+            {
+                return;
+            }
             index--;
             Check.SaveAsUnp(this.mainPage, this.mainPage.fileName);
             if (index < 0)
@@ -272,6 +288,10 @@ namespace CheckOut
 
         private void button3_Click(object sender, RoutedEventArgs e)
         {
+            if (mainPage == null)
+            {
+                return;
+            }
             index++;
             Check.SaveAsUnp(this.mainPage, this.mainPage.fileName);
             if (index >= dirs.Length)
@@ -295,11 +315,22 @@ namespace CheckOut
             System.Windows.Forms.FolderBrowserDialog dlg = new System.Windows.Forms.FolderBrowserDialog();
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
+                if (mainPage != null)
+                {
+                    Check.SaveAsUnp(this.mainPage, this.mainPage.fileName);
+                }
                 this.textBox3.Text = dlg.SelectedPath;
                 string path = dlg.SelectedPath;
                 this.dirs = Directory.GetFiles(path, "*.unp");
                 this.index = 0;
                 this.grid1.Children.Clear();
+                if (dirs.Length == 0)
+                {
+                    this.mainPage = null;
+                    this.textBox1.Text = "";
+                    MessageBox.Show("No unp file...");
+                    return;
+                }
                 Check.OpenUnpFile(dirs[index], out this.mainPage);
                 this.textBox1.Text = mainPage.originalText;
                 this.ViewPage(this.mainPage, this.grid1);
