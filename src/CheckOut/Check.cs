@@ -115,7 +115,7 @@ namespace CheckOut
             }
         }
 
-        public static void CalcSlececedStroke(iPage page, Rect rect)
+        public static void CalcSelectedStroke(iPage page, Rect rect)
         {
             page.selectedStroke = new bool[page.strokeNum];
             for (int i = 0; i < page.strokeNum; i++)

@@ -68,7 +68,7 @@ namespace CheckOut
                         selectRegion.Buttom = selectRegion.Top;
                         selectRegion.Top = t;
                     }
-                    Check.CalcSlececedStroke(this.mainPage, this.selectRegion);
+                    Check.CalcSelectedStroke(this.mainPage, this.selectRegion);
                     this.grid1.Children.Clear();
                     this.ViewSelectedStroke(mainPage, grid1);
                 }

@@ -117,11 +117,11 @@ namespace CheckOut.Tests
         }
 
         [Fact]
-        public void CalcSlececedStrokeTakesOnlyStrokesWhollyInside()
+        public void CalcSelectedStrokeTakesOnlyStrokesWhollyInside()
         {
             iPage page = Page(new short[] { 10, 10, 20, 20 }, new short[] { 15, 15, 40, 15 }, new short[] { 0, 0, 5, 5 });
             Rect rect = new Rect { Left = 10, Top = 10, Right = 30, Buttom = 30 };
-            Check.CalcSlececedStroke(page, rect);
+            Check.CalcSelectedStroke(page, rect);
             Assert.Equal(new[] { true, false, false }, page.selectedStroke);
         }
 
@@ -129,7 +129,7 @@ namespace CheckOut.Tests
         public void MoveStrokeMovesOnlySelectedStrokes()
         {
             iPage page = Page(new short[] { 10, 10, 20, 20 }, new short[] { 50, 50, 60, 60 });
-            Check.CalcSlececedStroke(page, new Rect { Left = 0, Top = 0, Right = 30, Buttom = 30 });
+            Check.CalcSelectedStroke(page, new Rect { Left = 0, Top = 0, Right = 30, Buttom = 30 });
             page.MoveStroke(new iPoint(5, -3));
             Assert.Equal(new short[] { 15, 7, 25, 17 }, Points(page, 0));
             Assert.Equal(new short[] { 50, 50, 60, 60 }, Points(page, 1));
