@@ -26,7 +26,7 @@ namespace CheckOut
             page = new iPage();
             page.fileName = filePath;
             string str;
-            bool striPageBegin = false;
+            bool strokeBegin = false;
             Stroke stroke = new Stroke();
             while (true)
             {
@@ -49,15 +49,15 @@ namespace CheckOut
                 str = reader.ReadLine();
                 if (str.IndexOf(".PEN_DOWN") != -1)
                 {
-                    striPageBegin = true;
+                    strokeBegin = true;
                     stroke = new Stroke();
                 }
                 else if (str.IndexOf(".PEN_UP") != -1)
                 {
-                    striPageBegin = false;
+                    strokeBegin = false;
                     page.Add(stroke);
                 }
-                else if (striPageBegin)
+                else if (strokeBegin)
                 {
                     iPoint tempPoint;
                     tempPoint.X = Int16.Parse(str.Substring(0, str.IndexOf("\t")));
@@ -155,7 +155,7 @@ namespace CheckOut
             writer.WriteLine(".WRITER_AGE: " + page.writer.Age);
             writer.WriteLine(".WRITER_GENDER: " + page.writer.Gender);
 
-            //outpage file
+            //output file
             for (int i = 0; i < page.strokeNum; i++)
             {
                 Stroke stroke;
