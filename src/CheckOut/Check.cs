@@ -90,10 +90,10 @@ namespace CheckOut
         // calculate rect of the page
         public static void CalcRect(iPage page, out Rect rect)
         {
-            rect.Left = 32767;
-            rect.Top = 32767;
-            rect.Buttom = -32768;
-            rect.Right = -32768;
+            rect.Left = Int16.MaxValue;
+            rect.Top = Int16.MaxValue;
+            rect.Buttom = Int16.MinValue;
+            rect.Right = Int16.MinValue;
             for (int i = 0; i < page.strokeNum; i++)
             {
                 Stroke stroke;
