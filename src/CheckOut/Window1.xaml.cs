@@ -25,7 +25,7 @@ namespace CheckOut
             this.InitializeComponent();
             selected = false;
             // Insert code required on object creation below this point.
-            main.KeyUp += new KeyEventHandler(this.KeyUp);
+            main.KeyUp += new KeyEventHandler(this.main_KeyUp);
             grid1.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(grid1_MouseLeftButtonDown);
             grid1.MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(grid1_MouseLeftButtonUp);
         }
@@ -93,7 +93,7 @@ namespace CheckOut
             }
         }
 
-        protected void KeyUp(object sender, KeyEventArgs e)
+        protected void main_KeyUp(object sender, KeyEventArgs e)
         {
             //页面上翻
             if (e.Key == Key.Right || e.Key == Key.Down)
