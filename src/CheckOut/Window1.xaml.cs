@@ -45,17 +45,17 @@ namespace CheckOut
                     vector.X = (Int16)(x - vector.X);
                     vector.Y = (Int16)(y - vector.Y);
                     mainPage.MoveStroke(vector);
-                    selectRegion.Buttom += (int)vector.Y;
-                    selectRegion.Top += (int)vector.Y;
-                    selectRegion.Right += (int)vector.X;
-                    selectRegion.Left += (int)vector.X;
+                    selectRegion.Buttom += vector.Y;
+                    selectRegion.Top += vector.Y;
+                    selectRegion.Right += vector.X;
+                    selectRegion.Left += vector.X;
                     this.grid1.Children.Clear();
                     this.ViewSelectedStroke(mainPage, grid1);
                 }
                 else
                 {
-                    selectRegion.Right = (int)p.X;
-                    selectRegion.Buttom = (int)p.Y;
+                    selectRegion.Right = x;
+                    selectRegion.Buttom = y;
                     if (selectRegion.Right < selectRegion.Left)
                     {
                         int t = selectRegion.Right;
@@ -88,8 +88,8 @@ namespace CheckOut
             else
             {
                 vector.X = -1;
-                selectRegion.Left = (int)p.X;
-                selectRegion.Top = (int)p.Y;
+                selectRegion.Left = x;
+                selectRegion.Top = y;
             }
         }
 
